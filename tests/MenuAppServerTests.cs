@@ -97,7 +97,7 @@ public class MenuAppServerTests : IDisposable
     }
 
     [Fact]
-    public void BuscarPathProgramaArreglo_ReturnsAPathAProgram()
+    public void BuscarPathProgramaArreglo_ReturnsAPathPerProgram()
     {
         Login();
         object dataOut;
