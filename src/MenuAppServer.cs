@@ -37,8 +37,9 @@ namespace EvdeVel
 
         #region Generated Service Client code
         /// <summary>
-        /// Retries once after a lost connection or timeout, with a fresh channel and a new login; a
-        /// second failure in the retry is not caught here.
+        /// Retries once after a lost connection, with a fresh channel and a new login; a second
+        /// failure in the retry is not caught here. A timeout is not retried, because the server may
+        /// already have applied the updates.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -65,12 +66,9 @@ namespace EvdeVel
                 if (resp == null) { return DBNull.Value; }
                 else { return resp; }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resp == null) { return DBNull.Value; }
-                else { return resp; }
+                throw new COMException(e.GetType().FullName + Message);
             }
 
             catch (Exception e)
@@ -265,11 +263,12 @@ namespace EvdeVel
         #endregion
 
         /// <summary>
-        /// Stores both values so InicializaServer can rebuild the channel; each call makes a new
-        /// channel without closing the old one.
+        /// Stores both values so InicializaServer can rebuild the channel; each call aborts the old
+        /// channel and makes a new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB) 
         {
+            if (com != null) { ((IClientChannel)com).Abort(); }
             g_valueA = valueA;
             g_valueB = valueB;
             com = new ServiceWrapper<IKGnWMenuWCF>(valueA, valueB).Channel;
@@ -498,8 +497,8 @@ namespace EvdeVel
         }
 
         /// <summary>
-        /// Retried once after a lost connection or timeout, like AS_ApplyUpdates; the SQL can run
-        /// again if the first attempt reached the server before the failure.
+        /// Retried once after a lost connection, like AS_ApplyUpdates; a timeout is not retried,
+        /// because the server may already have run the SQL.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -525,14 +524,9 @@ namespace EvdeVel
                 pDataOUT = ArrpDataOUT;
                 return resp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] ArrpDataIN = (object[])pDataIN;
-                object[] ArrpDataOUT;
-                int resp = com.EjecutarSQL(ArrpDataIN, out ArrpDataOUT, out pStError);
-                pDataOUT = ArrpDataOUT;
-                return resp;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -183,17 +183,27 @@ public class MenuAppServerTests : IDisposable
     public void LostConnection_RetryingMembers_LogInAgainAndRetryOnce()
     {
         Login();
-        object dataOut, owner = null, prm = DBNull.Value;
-        string error;
+        object owner = null, prm = DBNull.Value;
         int count;
-        LoseConnection();
-        Assert.Equal(0, menu.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-        Assert.Equal("ana", ((object[])dataOut)[0]);
-        LoseConnection();
-        Assert.Equal(DBNull.Value, menu.AS_ApplyUpdates("sedes", "r1", 0, out count, ref owner));
         LoseConnection();
         menu.AS_GetRecords("sedes", -1, out count, 0, "", ref prm, ref owner);
         Assert.Equal(new object[] { "ana", "", "" }, owner);
+    }
+
+    // Mono reports the lost connection as a timeout, after which the server may already have run
+    // the call, so SQL and updates are not sent again.
+    [Fact]
+    public void Timeout_EjecutarSQLAndAS_ApplyUpdates_AskToLogInAgain()
+    {
+        Login();
+        object dataOut, owner = null;
+        string error;
+        int count;
+        LoseConnection();
+        Assert.EndsWith(LogInAgain, Assert.Throws<COMException>(() => menu.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+        Login();
+        LoseConnection();
+        Assert.EndsWith(LogInAgain, Assert.Throws<COMException>(() => menu.AS_ApplyUpdates("sedes", "r1", 0, out count, ref owner)).Message);
     }
 
     [Fact]
@@ -210,11 +220,12 @@ public class MenuAppServerTests : IDisposable
     [Fact]
     public void LostConnection_WhenTheNewLoginIsRefused_ThrowsItsError()
     {
-        object dataOut;
+        object dataOut, owner = null, prm = DBNull.Value;
         string error;
+        int count;
         Assert.Equal(1, Login("", out dataOut, out error));
         LoseConnection();
-        Assert.Equal("Usuario requerido", Assert.Throws<COMException>(() => menu.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+        Assert.Equal("Usuario requerido", Assert.Throws<COMException>(() => menu.AS_GetRecords("sedes", -1, out count, 0, "", ref prm, ref owner)).Message);
     }
 
     [Fact]
