@@ -8,7 +8,7 @@ namespace EvdeVel
     /// COM interface of the menu functions; keep member order and GUID stable for existing COM
     /// clients.
     /// </summary>
-    [GuidAttribute("C506FA7E-3080-4B4C-9CA2-DE60637DA7CE"), ComVisibleAttribute(true)]
+    [Guid("C506FA7E-3080-4B4C-9CA2-DE60637DA7CE"), ComVisible(true)]
     public interface IMenuAppServer
     {
         /// <summary>

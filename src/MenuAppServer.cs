@@ -11,7 +11,7 @@ namespace EvdeVel
     /// COM clients create this class through the ProgID; changing the GUID or ProgID breaks
     /// existing registrations in the menu application.
     /// </summary>
-    [ProgIdAttribute("EvdeVel.ValtaVanWMenu"), ComVisibleAttribute(true), ClassInterfaceAttribute(ClassInterfaceType.AutoDual), GuidAttribute("C16C18D5-2CB0-4C54-9240-E6666D386059")]
+    [ProgId("EvdeVel.ValtaVanWMenu"), ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual), Guid("C16C18D5-2CB0-4C54-9240-E6666D386059")]
     public class MenuAppServer:IMenuAppServer, Midas.IAppServer, IDisposable
     {
         /// <summary>
