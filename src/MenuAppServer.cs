@@ -88,7 +88,7 @@ namespace EvdeVel
             // DBNull becomes an empty string, so it is sent as the array [""].
             if (Params is DBNull) { Params = ""; }
             object[] prmIn;
-            if (Params is object[] && !(Params is DBNull)) { prmIn = (object[])Params; }
+            if (Params is object[]) { prmIn = (object[])Params; }
             else { prmIn = new object[1] { Params }; }
 
             try
@@ -368,9 +368,8 @@ namespace EvdeVel
         {
             try
             {
-                // The cast matches the contract's DateTime return; a lost connection is reported,
-                // not retried.
-                return (DateTime)com.BuscarFechaServidor();
+                // A lost connection is reported, not retried.
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
