@@ -299,9 +299,8 @@ namespace EvdeVel
             {
                 // Stored before the cast so the same data is used on every later reconnect.
                 g_data_in = p_data_in;
-                object[] data_in = (object[])p_data_in;
                 object[] data_out;
-                int resp = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                int resp = com.ProgramLogin((object[])p_data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
                 return resp;
             }
@@ -419,9 +418,8 @@ namespace EvdeVel
         {
             try
             {
-                object[] ArrpArrPrograma = (object[])pArrPrograma;
                 object[] ArrpDataOUT;
-                com.BuscarPathProgramaArreglo(ArrpArrPrograma, pStParams, pStTipUsua, pStCodUsua, out ArrpDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out ArrpDataOUT);
                 pDataOUT = ArrpDataOUT;
             }
             catch (FaultException e)
@@ -447,9 +445,7 @@ namespace EvdeVel
         {
             try
             {
-                object[] ArrpDataIN = (object[])pDataIN;
-                int resp = com.GenerarRMT(ArrpDataIN);
-                return resp;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -474,8 +470,7 @@ namespace EvdeVel
         {
             try
             {
-                object[] ArrpDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(ArrpDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -503,9 +498,8 @@ namespace EvdeVel
         {
             try
             {
-                object[] ArrpDataIN = (object[])pDataIN;
                 object[] ArrpDataOUT;
-                int resp = com.EjecutarSQL(ArrpDataIN, out ArrpDataOUT, out pStError);
+                int resp = com.EjecutarSQL((object[])pDataIN, out ArrpDataOUT, out pStError);
                 pDataOUT = ArrpDataOUT;
                 return resp;
             }
@@ -516,10 +510,8 @@ namespace EvdeVel
             catch (CommunicationException)
             {
                 InicializaServer();
-                // pDataIN is cast again because the array from the try block is out of scope here.
-                object[] ArrpDataIN = (object[])pDataIN;
                 object[] ArrpDataOUT;
-                int resp = com.EjecutarSQL(ArrpDataIN, out ArrpDataOUT, out pStError);
+                int resp = com.EjecutarSQL((object[])pDataIN, out ArrpDataOUT, out pStError);
                 pDataOUT = ArrpDataOUT;
                 return resp;
             }
