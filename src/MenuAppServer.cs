@@ -35,7 +35,7 @@ namespace EvdeVel
         private string g_valueA;
         private string g_valueB;
 
-        #region Generated Service Client code
+        #region Midas.IAppServer
         /// <summary>
         /// Retries once after a lost connection, with a fresh channel and a new login; a second
         /// failure in the retry is not caught here. A timeout is not retried, because the server may
